@@ -1,0 +1,19 @@
+// Splits TEXT at DELIMITER, trimming each piece and keeping quoted delimiters whole, and prints
+// each piece with whether it is a number.
+using System;
+
+if (args.Length < 2 || args[1].Length != 1)
+{
+    Console.Error.WriteLine("usage: dotnet run --project example -- TEXT DELIMITER");
+    return 1;
+}
+unsafe
+{
+    std.co text = default;
+    Module1.WriteString(&text, args[0]);
+    std.rj pieces = default;
+    Module1.stringlistSplitString(&pieces, &text, args[1][0], StringListTrimLineType.Both, true);
+    for (std.co* piece = pieces._Myfirst; piece != pieces._Mylast; piece++)
+        Console.WriteLine(Module1.ReadString(piece) + (Module1.stringIsNumeric(piece, true, false, false) ? "\tnumeric" : "\tnot numeric"));
+}
+return 0;
