@@ -37,7 +37,9 @@ public class ArithmeticTests
         Assert.Equal(2, Module1.DecodeCombinationIndex(0x1131u, 8u, 8u, 0u));
         Assert.Equal(-1, Module1.DecodeCombinationIndex(0x9111u, 12u, 8u, 0u));
         Assert.Equal(-1, Module1.DecodeCombinationIndex(0x2222u, 12u, 8u, 0u));
-        Assert.NotEqual(-1, Module1.DecodeCombinationIndex(0x2222u, 12u, 8u, 1u));
+        // With nonarrow set the same widths pass: 504 / 12 = 42 from the first (after the wmax
+        // correction), 8 from the second, 1 from the third.
+        Assert.Equal(51, Module1.DecodeCombinationIndex(0x2222u, 12u, 8u, 1u));
     }
 
     [Fact]
