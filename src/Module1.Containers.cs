@@ -7,7 +7,7 @@ internal partial class Module1
     /// that a 32-byte aligned block fits with the address of the whole block in the 8 bytes before
     /// it. A size that would wrap, such as the ulong.MaxValue of the overflow guard, throws.
     /// </summary>
-    internal static unsafe void* wpw(ulong size)
+    internal static unsafe void* AllocateLargeBlock(ulong size)
     {
         ulong blockSize = size + 39ul;
         if (blockSize <= size)
@@ -20,7 +20,7 @@ internal partial class Module1
 
     /// <summary>
     /// Gives back a block from Allocate* whose capacity ends at end: under 4096 bytes @new gave it,
-    /// else wpw, which keeps the whole block's address just before it.
+    /// else AllocateLargeBlock, which keeps the whole block's address just before it.
     /// </summary>
     internal static unsafe void ReleaseAllocatedBlock(void* first, void* end)
     {
@@ -31,7 +31,7 @@ internal partial class Module1
         free(first);
     }
 
-    internal static unsafe void ztq(std.ft* target, std.cm* _First, std.cm* _Last, std.forward_iterator_tag tag)
+    internal static unsafe void ConstructFromRange(std.ft* target, std.cm* _First, std.cm* _Last, std.forward_iterator_tag tag)
     {
         ulong count = (ulong)(_Last - _First);
         if (count == 0ul)
@@ -44,23 +44,23 @@ internal partial class Module1
         target->_Myend = copy;
     }
 
-    internal static unsafe void zvq(std.vf* container)
+    internal static unsafe void ReleaseVector(std.vf* vector)
     {
-        ReleaseAllocatedBlock(container->_Myfirst, container->_Myend);
-        container->_Myfirst = null;
-        container->_Mylast = null;
-        container->_Myend = null;
+        ReleaseAllocatedBlock(vector->_Myfirst, vector->_Myend);
+        vector->_Myfirst = null;
+        vector->_Mylast = null;
+        vector->_Myend = null;
     }
 
-    internal static unsafe void aaeb(std.vm* sequence)
+    internal static unsafe void ReleaseVector(std.vm* vector)
     {
-        ReleaseAllocatedBlock(sequence->_Myfirst, sequence->_Myend);
-        sequence->_Myfirst = null;
-        sequence->_Mylast = null;
-        sequence->_Myend = null;
+        ReleaseAllocatedBlock(vector->_Myfirst, vector->_Myend);
+        vector->_Myfirst = null;
+        vector->_Mylast = null;
+        vector->_Myend = null;
     }
 
-    internal static unsafe PluginVariables** aaaj(PluginVariables** _First, PluginVariables** _Last, PluginVariables** _Dest, std.wl* allocator)
+    internal static unsafe PluginVariables** CopyRange(PluginVariables** _First, PluginVariables** _Last, PluginVariables** _Dest, std.wl* allocator)
     {
         for (; _First != _Last; _First++, _Dest++)
             *_Dest = *_First;

@@ -144,9 +144,8 @@ internal partial class Module1
 
     internal static unsafe void InvokeRangeAlgorithm(std.ft* target, std.cm* _First, std.cm* _Last)
     {
-        // The tag holds no data and only picks the ztq overload.
-        std.forward_iterator_tag tag = default(std.forward_iterator_tag);
-        ztq(target, _First, _Last, tag);
+        // The tag holds no data and only picks the ConstructFromRange overload.
+        ConstructFromRange(target, _First, _Last, default(std.forward_iterator_tag));
     }
 
     internal static unsafe int BufferCallback(SampleGrabberCB* grabber, double sampleTime, IMediaSample* sample)
@@ -162,7 +161,7 @@ internal partial class Module1
 
     internal static unsafe void ResetContainer(std.vf* container)
     {
-        zvq(container);
+        ReleaseVector(container);
     }
 
     internal static unsafe DWCameraInfo* AllocateCameraInfoArray(std.aap* allocator, ulong count)
@@ -170,13 +169,13 @@ internal partial class Module1
         // count above ulong.MaxValue / 48 (384307168202282325) would wrap the product. The size is
         // then forced to ulong.MaxValue so the request fails instead of returning a short block.
         // Sizes under 4096 bytes go to @new, and zero returns null. For example count 10 asks @new
-        // for 480 bytes, and count 100 asks wpw for 4800.
+        // for 480 bytes, and count 100 asks AllocateLargeBlock for 4800.
         ulong size = count * 48ul;
         if (count > 384307168202282325ul)
             size = ulong.MaxValue;
         else if (size < 4096ul)
             return size != 0ul ? (DWCameraInfo*)@new(size) : null;
-        return (DWCameraInfo*)wpw(size);
+        return (DWCameraInfo*)AllocateLargeBlock(size);
     }
 
     internal static unsafe void stringlistSplitString(std.rj* outResult, std.co* working, char delimiter, StringListTrimLineType trimLineType, bool checkForQuotedDelimiters)
@@ -300,7 +299,7 @@ internal partial class Module1
 
     internal static unsafe void CopyPluginVariables(std.wk* allocator, PluginVariables** _First, PluginVariables** _Last, PluginVariables** _Dest)
     {
-        aaaj(_First, _Last, _Dest, (std.wl*)allocator);
+        CopyRange(_First, _Last, _Dest, (std.wl*)allocator);
     }
 
     internal static unsafe PluginVariables** AllocatePluginVariables(std.wl* allocator, ulong count)
@@ -311,7 +310,7 @@ internal partial class Module1
             size = ulong.MaxValue;
         else if (size < 4096ul)
             return size != 0ul ? (PluginVariables**)@new(size) : null;
-        return (PluginVariables**)wpw(size);
+        return (PluginVariables**)AllocateLargeBlock(size);
     }
 
     internal static unsafe void ReleaseBeeper(Beeper* beeper)
@@ -369,7 +368,7 @@ internal partial class Module1
 
     internal static unsafe void ResetHandleSequence(std.vm* sequence)
     {
-        aaeb(sequence);
+        ReleaseVector(sequence);
     }
 
     internal static unsafe std.vn* InitBarcodeProfileView(std.vn* view, BarcodeProfile* _Parg, std._Container_base0* _Pvector)
@@ -386,7 +385,7 @@ internal partial class Module1
             size = ulong.MaxValue;
         else if (size < 4096ul)
             return size != 0ul ? (BarcodeProfile*)@new(size) : null;
-        return (BarcodeProfile*)wpw(size);
+        return (BarcodeProfile*)AllocateLargeBlock(size);
     }
 
     internal static unsafe uint zbar_decoder_get_configs(zbar_decoder_s* dcode, zbar_symbol_type_e sym)

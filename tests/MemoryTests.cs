@@ -55,7 +55,7 @@ public unsafe class MemoryTests
             source[i] = (PluginVariables*)(i + 1);
         Module1.CopyPluginVariables(null, source, source + 3, target);
         Assert.True(target[0] == source[0] && target[2] == source[2]);
-        Assert.True(Module1.aaaj(source, source + 3, target, null) == target + 3);
+        Assert.True(Module1.CopyRange(source, source + 3, target, null) == target + 3);
         std.aay view;
         Module1.InitPluginVectorView(&view, target + 1, null);
         Assert.True(view._Ptr == target + 1);
