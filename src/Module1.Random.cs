@@ -4,7 +4,7 @@ internal partial class Module1
     /// Folds the bytes of time and of clock, lowest first, into one hash each (h * 257 + byte) and
     /// returns their XOR. The same time and clock give the same seed.
     /// </summary>
-    internal static uint zzk(long time, int clock)
+    internal static uint HashTimeAndClock(long time, int clock)
     {
         uint timeHash = 0u;
         for (int i = 0; i < 8; i++)
@@ -15,7 +15,7 @@ internal partial class Module1
         return timeHash ^ clockHash;
     }
 
-    internal static unsafe void zzj(MTRand* random, uint seed)
+    internal static unsafe void InitializeRandom(MTRand* random, uint seed)
     {
         uint* state = random->state;
         state[0] = seed;
@@ -26,7 +26,7 @@ internal partial class Module1
     /// <summary>
     /// MT19937's twist of all 624 words; the next word is then the first, and 624 are left.
     /// </summary>
-    internal static unsafe void yzf(MTRand* random)
+    internal static unsafe void ReloadRandom(MTRand* random)
     {
         uint* state = random->state;
         for (int i = 0; i < 624; i++)

@@ -286,9 +286,9 @@ internal partial class Module1
     internal static unsafe void SeedRandom(MTRand* random)
     {
         // Two seeds taken in the same second and the same clock tick give the same sequence.
-        uint seed = zzk(_time64(null), clock());
-        zzj(random, seed);
-        yzf(random);
+        uint seed = HashTimeAndClock(_time64(null), clock());
+        InitializeRandom(random, seed);
+        ReloadRandom(random);
     }
 
     internal static unsafe std.aay* InitPluginVectorView(std.aay* view, PluginVariables** _Parg, std._Container_base0* _Pvector)

@@ -86,10 +86,10 @@ public unsafe class MemoryTests
         Module1.SeedRandom(random);
         Assert.True(random->pNext == random->state && random->left == 624);
         // 1 in the lowest byte of the time, folded through seven more bytes: 257^7 mod 2^32.
-        Assert.Equal(588580609u, Module1.zzk(1L, 0));
+        Assert.Equal(588580609u, Module1.HashTimeAndClock(1L, 0));
 
-        Module1.zzj(random, 5489u);
-        Module1.yzf(random);
+        Module1.InitializeRandom(random, 5489u);
+        Module1.ReloadRandom(random);
         uint y = random->state[0];
         y ^= y >> 11;
         y ^= (y << 7) & 0x9D2C5680u;
