@@ -2,7 +2,7 @@ using System.Threading;
 
 internal partial class Module1
 {
-    internal static unsafe uint* aahn(zbar_decoder_s* dcode, zbar_symbol_type_e sym)
+    internal static unsafe uint* decoder_get_configp(zbar_decoder_s* dcode, zbar_symbol_type_e sym)
     {
         switch (sym)
         {
@@ -21,15 +21,15 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe int aanm(int* count, int delta)
+    internal static unsafe int _zbar_refcnt(int* count, int delta)
     {
         return Interlocked.Add(ref *count, delta);
     }
 
-    internal static unsafe void aakl(zbar_image_s* img, int delta)
+    internal static unsafe void _zbar_image_refcnt(zbar_image_s* img, int delta)
     {
         // As with symbol sets, only a release that brings the count to zero frees the image.
-        if (aanm(&img->refcnt, delta) == 0 && delta <= 0)
+        if (_zbar_refcnt(&img->refcnt, delta) == 0 && delta <= 0)
             free(img);
     }
 

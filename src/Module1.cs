@@ -390,7 +390,7 @@ internal partial class Module1
 
     internal static unsafe uint zbar_decoder_get_configs(zbar_decoder_s* dcode, zbar_symbol_type_e sym)
     {
-        uint* config = aahn(dcode, sym);
+        uint* config = decoder_get_configp(dcode, sym);
         // A symbology with no config entry reports no flags.
         if (config == null)
             return 0u;
@@ -603,7 +603,7 @@ internal partial class Module1
 
     internal static unsafe void zbar_image_ref(zbar_image_s* img, int refs)
     {
-        aakl(img, refs);
+        _zbar_image_refcnt(img, refs);
     }
 
     /// <summary>
@@ -748,14 +748,14 @@ internal partial class Module1
     {
         // calloc zeroes all 24 bytes before the count in the first int is set.
         zbar_symbol_set_s* syms = (zbar_symbol_set_s*)calloc(1ul, 24ul);
-        aanm((int*)syms, 1);
+        _zbar_refcnt((int*)syms, 1);
         return syms;
     }
 
     internal static unsafe void zbar_symbol_set_ref(zbar_symbol_set_s* syms, int delta)
     {
         // The set is freed only when the count reaches zero on a release, never on an increment.
-        if (aanm((int*)syms, delta) == 0 && delta <= 0)
+        if (_zbar_refcnt((int*)syms, delta) == 0 && delta <= 0)
             _zbar_symbol_set_free(syms);
     }
 
