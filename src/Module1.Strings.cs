@@ -86,7 +86,7 @@ internal partial class Module1
         return result.ToString();
     }
 
-    internal static unsafe void zym(std.cm* ioWorking, sbyte find, sbyte replacement, bool caseInsensitive)
+    internal static unsafe void ReplaceAllInPlace(std.cm* ioWorking, sbyte find, sbyte replacement, bool caseInsensitive)
     {
         for (ulong i = 0ul; i < ioWorking->_Mysize; i++)
         {
@@ -95,7 +95,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void zyn(std.co* ioWorking, char find, char replacement, bool caseInsensitive)
+    internal static unsafe void ReplaceAllInPlace(std.co* ioWorking, char find, char replacement, bool caseInsensitive)
     {
         for (ulong i = 0ul; i < ioWorking->_Mysize; i++)
         {
@@ -104,34 +104,34 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void zym(std.cm* ioWorking, std.cm* find, std.cm* replacement, bool caseInsensitive)
+    internal static unsafe void ReplaceAllInPlace(std.cm* ioWorking, std.cm* find, std.cm* replacement, bool caseInsensitive)
     {
         WriteString(ioWorking, ReplaceAll(ReadString(ioWorking), ReadString(find), ReadString(replacement), NarrowEqual(caseInsensitive)));
     }
 
-    internal static unsafe void zyn(std.co* ioWorking, std.co* find, std.co* replacement, bool caseInsensitive)
+    internal static unsafe void ReplaceAllInPlace(std.co* ioWorking, std.co* find, std.co* replacement, bool caseInsensitive)
     {
         WriteString(ioWorking, ReplaceAll(ReadString(ioWorking), ReadString(find), ReadString(replacement), WideEqual(caseInsensitive)));
     }
 
-    internal static unsafe bool zyo(std.cm* working, std.cm* search, bool caseInsensitive)
+    internal static unsafe bool StartsWith(std.cm* working, std.cm* search, bool caseInsensitive)
     {
         return MatchAt(ReadString(working), 0, ReadString(search), NarrowEqual(caseInsensitive));
     }
 
-    internal static unsafe bool zyp(std.co* working, std.co* search, bool caseInsensitive)
+    internal static unsafe bool StartsWith(std.co* working, std.co* search, bool caseInsensitive)
     {
         return MatchAt(ReadString(working), 0, ReadString(search), WideEqual(caseInsensitive));
     }
 
-    internal static unsafe bool zyq(std.co* working, std.co* search, bool caseInsensitive)
+    internal static unsafe bool EndsWith(std.co* working, std.co* search, bool caseInsensitive)
     {
         string text = ReadString(working);
         string find = ReadString(search);
         return MatchAt(text, text.Length - find.Length, find, WideEqual(caseInsensitive));
     }
 
-    internal static unsafe ulong zys(std.co* working, char find, bool caseInsensitive, ulong start, short occurrence)
+    internal static unsafe ulong FindNth(std.co* working, char find, bool caseInsensitive, ulong start, short occurrence)
     {
         Func<char, char, bool> equal = WideEqual(caseInsensitive);
         for (ulong i = start; i < working->_Mysize; i++)
@@ -142,7 +142,7 @@ internal partial class Module1
         return ulong.MaxValue;
     }
 
-    internal static unsafe bool zyu(std.co* working, bool emptyOK, bool signOK, bool whitespaceOK, bool decimalOK, bool allowMultipleDecimals)
+    internal static unsafe bool IsNumeric(std.co* working, bool emptyOK, bool signOK, bool whitespaceOK, bool decimalOK, bool allowMultipleDecimals)
     {
         string text = ReadString(working);
         if (whitespaceOK)
@@ -162,7 +162,7 @@ internal partial class Module1
         return digits > 0;
     }
 
-    internal static unsafe bool zyv(std.cm* working, bool whitespaceOK)
+    internal static unsafe bool IsHex(std.cm* working, bool whitespaceOK)
     {
         string text = ReadString(working);
         if (whitespaceOK)
@@ -202,7 +202,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void zxd(std.rj* outResult, std.co* working, char delimiter, StringListTrimLineType trimLineType, bool checkForQuotedDelimiters)
+    internal static unsafe void SplitString(std.rj* outResult, std.co* working, char delimiter, StringListTrimLineType trimLineType, bool checkForQuotedDelimiters)
     {
         string text = ReadString(working);
         List<string> pieces = new List<string>();
@@ -224,7 +224,7 @@ internal partial class Module1
         ReplaceStringList(outResult, pieces, trimLineType);
     }
 
-    internal static unsafe void zxf(std.rj* outResult, std.co* working, std.co* delimiter, StringListTrimLineType trimLineType)
+    internal static unsafe void SplitStringByString(std.rj* outResult, std.co* working, std.co* delimiter, StringListTrimLineType trimLineType)
     {
         // An empty delimiter leaves the text whole.
         ReplaceStringList(outResult, ReadString(working).Split(ReadString(delimiter)), trimLineType);
@@ -246,27 +246,27 @@ internal partial class Module1
         return notFound;
     }
 
-    internal static unsafe void zxl(std.rw* result, std.rj* working, std.co* find, bool caseSensitive)
+    internal static unsafe void IterOfString(std.rw* result, std.rj* working, std.co* find, bool caseSensitive)
     {
-        result->_Ptr = working->_Myfirst + zxm(working, find, caseSensitive, (ulong)(working->_Mylast - working->_Myfirst));
+        result->_Ptr = working->_Myfirst + IndexOfString(working, find, caseSensitive, (ulong)(working->_Mylast - working->_Myfirst));
     }
 
-    internal static unsafe void zxl(std.qr* result, std.rj* working, std.co* find, bool caseSensitive)
+    internal static unsafe void IterOfString(std.qr* result, std.rj* working, std.co* find, bool caseSensitive)
     {
-        result->_Ptr = working->_Myfirst + zxm(working, find, caseSensitive, (ulong)(working->_Mylast - working->_Myfirst));
+        result->_Ptr = working->_Myfirst + IndexOfString(working, find, caseSensitive, (ulong)(working->_Mylast - working->_Myfirst));
     }
 
-    internal static unsafe ulong zxm(std.rj* working, std.co* find, bool caseSensitive, ulong notFound)
+    internal static unsafe ulong IndexOfString(std.rj* working, std.co* find, bool caseSensitive, ulong notFound)
     {
         return IndexOfMatch(working, ReadString(find), true, caseSensitive, notFound);
     }
 
-    internal static unsafe ulong zxr(std.rj* working, std.co* name, char delimiter, bool caseSensitive, ulong notFound)
+    internal static unsafe ulong IndexOfName(std.rj* working, std.co* name, char delimiter, bool caseSensitive, ulong notFound)
     {
         return IndexOfMatch(working, ReadString(name) + delimiter, false, caseSensitive, notFound);
     }
 
-    internal static unsafe void zxt(std.rj* ioResult, std.co* lines, bool appendFirstLineToLast)
+    internal static unsafe void AppendLines(std.rj* ioResult, std.co* lines, bool appendFirstLineToLast)
     {
         string[] pieces = ReadString(lines).Replace("\r\n", "\n").Split('\n');
         int first = 0;

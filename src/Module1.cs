@@ -180,39 +180,39 @@ internal partial class Module1
 
     internal static unsafe void stringlistSplitString(std.rj* outResult, std.co* working, char delimiter, StringListTrimLineType trimLineType, bool checkForQuotedDelimiters)
     {
-        zxd(outResult, working, delimiter, trimLineType, checkForQuotedDelimiters);
+        SplitString(outResult, working, delimiter, trimLineType, checkForQuotedDelimiters);
     }
 
     internal static unsafe void stringlistSplitStringByString(std.rj* outResult, std.co* working, std.co* delimiter, StringListTrimLineType trimLineType)
     {
-        zxf(outResult, working, delimiter, trimLineType);
+        SplitStringByString(outResult, working, delimiter, trimLineType);
     }
 
     internal static unsafe std.rw* stringlistIterOfString(std.rw* result, std.rj* working, std.co* find, bool caseSensitive)
     {
-        zxl(result, working, find, caseSensitive);
+        IterOfString(result, working, find, caseSensitive);
         return result;
     }
 
     internal static unsafe std.qr* stringlistIterOfString(std.qr* result, std.rj* working, std.co* find, bool caseSensitive)
     {
-        zxl(result, working, find, caseSensitive);
+        IterOfString(result, working, find, caseSensitive);
         return result;
     }
 
     internal static unsafe ulong stringlistIndexOfString(std.rj* working, std.co* find, bool caseSensitive)
     {
-        return zxm(working, find, caseSensitive, ulong.MaxValue);
+        return IndexOfString(working, find, caseSensitive, ulong.MaxValue);
     }
 
     internal static unsafe ulong stringlistIndexOfName(std.rj* working, std.co* name, char delimiter, bool caseSensitive)
     {
-        return zxr(working, name, delimiter, caseSensitive, ulong.MaxValue);
+        return IndexOfName(working, name, delimiter, caseSensitive, ulong.MaxValue);
     }
 
     internal static unsafe void stringlistAppendLines(std.rj* ioResult, std.co* lines, bool appendFirstLineToLast)
     {
-        zxt(ioResult, lines, appendFirstLineToLast);
+        AppendLines(ioResult, lines, appendFirstLineToLast);
     }
 
     internal static unsafe bool CharEqualsIgnoreCase(string_CaseInsensitiveCharCompare_Equal* comparer, sbyte testA, sbyte testB)
@@ -233,54 +233,54 @@ internal partial class Module1
 
     internal static unsafe void stringReplaceAllInPlace(std.cm* ioWorking, sbyte find, sbyte replacement, bool caseInsensitive)
     {
-        zym(ioWorking, find, replacement, caseInsensitive);
+        ReplaceAllInPlace(ioWorking, find, replacement, caseInsensitive);
     }
 
     internal static unsafe void stringReplaceAllInPlace(std.co* ioWorking, char find, char replacement, bool caseInsensitive)
     {
-        zyn(ioWorking, find, replacement, caseInsensitive);
+        ReplaceAllInPlace(ioWorking, find, replacement, caseInsensitive);
     }
 
     internal static unsafe void stringReplaceAllInPlace(std.cm* ioWorking, std.cm* find, std.cm* replacement, bool caseInsensitive)
     {
-        zym(ioWorking, find, replacement, caseInsensitive);
+        ReplaceAllInPlace(ioWorking, find, replacement, caseInsensitive);
     }
 
     internal static unsafe void stringReplaceAllInPlace(std.co* ioWorking, std.co* find, std.co* replacement, bool caseInsensitive)
     {
-        zyn(ioWorking, find, replacement, caseInsensitive);
+        ReplaceAllInPlace(ioWorking, find, replacement, caseInsensitive);
     }
 
     internal static unsafe bool stringStartsWith(std.cm* working, std.cm* search, bool caseInsensitive)
     {
-        return zyo(working, search, caseInsensitive);
+        return StartsWith(working, search, caseInsensitive);
     }
 
     internal static unsafe bool stringStartsWith(std.co* working, std.co* search, bool caseInsensitive)
     {
-        return zyp(working, search, caseInsensitive);
+        return StartsWith(working, search, caseInsensitive);
     }
 
     internal static unsafe bool stringEndsWith(std.co* working, std.co* search, bool caseInsensitive)
     {
-        return zyq(working, search, caseInsensitive);
+        return EndsWith(working, search, caseInsensitive);
     }
 
     internal static unsafe ulong stringFindNth(std.co* working, char find, bool caseInsensitive, ulong start, short occurrence)
     {
-        return zys(working, find, caseInsensitive, start, occurrence);
+        return FindNth(working, find, caseInsensitive, start, occurrence);
     }
 
     internal static unsafe bool stringIsNumeric(std.co* working, bool decimalOK, bool whitespaceOK, bool allowMultipleDecimals)
     {
-        // zyu takes whitespaceOK before decimalOK, the reverse of this method's parameters. The
-        // first two arguments are fixed.
-        return zyu(working, false, true, whitespaceOK, decimalOK, allowMultipleDecimals);
+        // IsNumeric takes whitespaceOK before decimalOK, the reverse of this method's parameters.
+        // The first two arguments are fixed.
+        return IsNumeric(working, false, true, whitespaceOK, decimalOK, allowMultipleDecimals);
     }
 
     internal static unsafe bool stringIsHex(std.cm* working, bool whitespaceOK)
     {
-        return zyv(working, whitespaceOK);
+        return IsHex(working, whitespaceOK);
     }
 
     internal static unsafe void SeedRandom(MTRand* random)
