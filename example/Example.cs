@@ -9,11 +9,11 @@ if (args.Length < 2 || args[1].Length != 1)
 }
 unsafe
 {
-    std.co text = default;
+    std.wstring text = default;
     Module1.WriteString(&text, args[0]);
-    std.rj pieces = default;
+    std.vector_wstring pieces = default;
     Module1.stringlistSplitString(&pieces, &text, args[1][0], StringListTrimLineType.Both, true);
-    for (std.co* piece = pieces._Myfirst; piece != pieces._Mylast; piece++)
+    for (std.wstring* piece = pieces._Myfirst; piece != pieces._Mylast; piece++)
         Console.WriteLine(Module1.ReadString(piece) + (Module1.stringIsNumeric(piece, true, false, false) ? "\tnumeric" : "\tnot numeric"));
 }
 return 0;

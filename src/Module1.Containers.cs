@@ -31,20 +31,20 @@ internal partial class Module1
         free(first);
     }
 
-    internal static unsafe void ConstructFromRange(std.ft* target, std.cm* _First, std.cm* _Last, std.forward_iterator_tag tag)
+    internal static unsafe void ConstructFromRange(std.vector_string* target, std.@string* _First, std.@string* _Last, std.forward_iterator_tag tag)
     {
         ulong count = (ulong)(_Last - _First);
         if (count == 0ul)
             return;
-        std.cm* copy = (std.cm*)calloc(count, (ulong)sizeof(std.cm));
+        std.@string* copy = (std.@string*)calloc(count, (ulong)sizeof(std.@string));
         target->_Myfirst = copy;
-        for (std.cm* source = _First; source != _Last; source++, copy++)
+        for (std.@string* source = _First; source != _Last; source++, copy++)
             WriteString(copy, ReadString(source));
         target->_Mylast = copy;
         target->_Myend = copy;
     }
 
-    internal static unsafe void ReleaseVector(std.vf* vector)
+    internal static unsafe void ReleaseVector(std.vector_DWCameraInfo* vector)
     {
         ReleaseAllocatedBlock(vector->_Myfirst, vector->_Myend);
         vector->_Myfirst = null;
@@ -52,7 +52,7 @@ internal partial class Module1
         vector->_Myend = null;
     }
 
-    internal static unsafe void ReleaseVector(std.vm* vector)
+    internal static unsafe void ReleaseVector(std.vector_BarcodeProfile* vector)
     {
         ReleaseAllocatedBlock(vector->_Myfirst, vector->_Myend);
         vector->_Myfirst = null;
@@ -60,7 +60,7 @@ internal partial class Module1
         vector->_Myend = null;
     }
 
-    internal static unsafe PluginVariables** CopyRange(PluginVariables** _First, PluginVariables** _Last, PluginVariables** _Dest, std.wl* allocator)
+    internal static unsafe PluginVariables** CopyRange(PluginVariables** _First, PluginVariables** _Last, PluginVariables** _Dest, std.allocator_PluginVariables* allocator)
     {
         for (; _First != _Last; _First++, _Dest++)
             *_Dest = *_First;

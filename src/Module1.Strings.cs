@@ -8,7 +8,7 @@ internal partial class Module1
     /// <summary>
     /// Reads a narrow string's characters, one byte each.
     /// </summary>
-    internal static unsafe string ReadString(std.cm* source)
+    internal static unsafe string ReadString(std.@string* source)
     {
         return new string(source->_Ptr, 0, (int)source->_Mysize, Encoding.Latin1);
     }
@@ -17,7 +17,7 @@ internal partial class Module1
     /// Gives target its own zero-terminated copy of value's characters, one byte each, and frees
     /// the characters it held (a new string's pointer must be null).
     /// </summary>
-    internal static unsafe void WriteString(std.cm* target, string value)
+    internal static unsafe void WriteString(std.@string* target, string value)
     {
         free(target->_Ptr);
         target->_Ptr = (sbyte*)@new((ulong)value.Length + 1ul);
@@ -26,12 +26,12 @@ internal partial class Module1
         target->_Mysize = (ulong)value.Length;
     }
 
-    internal static unsafe string ReadString(std.co* source)
+    internal static unsafe string ReadString(std.wstring* source)
     {
         return new string(source->_Ptr, 0, (int)source->_Mysize);
     }
 
-    internal static unsafe void WriteString(std.co* target, string value)
+    internal static unsafe void WriteString(std.wstring* target, string value)
     {
         free(target->_Ptr);
         target->_Ptr = (char*)@new(((ulong)value.Length + 1ul) * 2ul);
@@ -86,7 +86,7 @@ internal partial class Module1
         return result.ToString();
     }
 
-    internal static unsafe void ReplaceAllInPlace(std.cm* ioWorking, sbyte find, sbyte replacement, bool caseInsensitive)
+    internal static unsafe void ReplaceAllInPlace(std.@string* ioWorking, sbyte find, sbyte replacement, bool caseInsensitive)
     {
         for (ulong i = 0ul; i < ioWorking->_Mysize; i++)
         {
@@ -95,7 +95,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void ReplaceAllInPlace(std.co* ioWorking, char find, char replacement, bool caseInsensitive)
+    internal static unsafe void ReplaceAllInPlace(std.wstring* ioWorking, char find, char replacement, bool caseInsensitive)
     {
         for (ulong i = 0ul; i < ioWorking->_Mysize; i++)
         {
@@ -104,34 +104,34 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void ReplaceAllInPlace(std.cm* ioWorking, std.cm* find, std.cm* replacement, bool caseInsensitive)
+    internal static unsafe void ReplaceAllInPlace(std.@string* ioWorking, std.@string* find, std.@string* replacement, bool caseInsensitive)
     {
         WriteString(ioWorking, ReplaceAll(ReadString(ioWorking), ReadString(find), ReadString(replacement), NarrowEqual(caseInsensitive)));
     }
 
-    internal static unsafe void ReplaceAllInPlace(std.co* ioWorking, std.co* find, std.co* replacement, bool caseInsensitive)
+    internal static unsafe void ReplaceAllInPlace(std.wstring* ioWorking, std.wstring* find, std.wstring* replacement, bool caseInsensitive)
     {
         WriteString(ioWorking, ReplaceAll(ReadString(ioWorking), ReadString(find), ReadString(replacement), WideEqual(caseInsensitive)));
     }
 
-    internal static unsafe bool StartsWith(std.cm* working, std.cm* search, bool caseInsensitive)
+    internal static unsafe bool StartsWith(std.@string* working, std.@string* search, bool caseInsensitive)
     {
         return MatchAt(ReadString(working), 0, ReadString(search), NarrowEqual(caseInsensitive));
     }
 
-    internal static unsafe bool StartsWith(std.co* working, std.co* search, bool caseInsensitive)
+    internal static unsafe bool StartsWith(std.wstring* working, std.wstring* search, bool caseInsensitive)
     {
         return MatchAt(ReadString(working), 0, ReadString(search), WideEqual(caseInsensitive));
     }
 
-    internal static unsafe bool EndsWith(std.co* working, std.co* search, bool caseInsensitive)
+    internal static unsafe bool EndsWith(std.wstring* working, std.wstring* search, bool caseInsensitive)
     {
         string text = ReadString(working);
         string find = ReadString(search);
         return MatchAt(text, text.Length - find.Length, find, WideEqual(caseInsensitive));
     }
 
-    internal static unsafe ulong FindNth(std.co* working, char find, bool caseInsensitive, ulong start, short occurrence)
+    internal static unsafe ulong FindNth(std.wstring* working, char find, bool caseInsensitive, ulong start, short occurrence)
     {
         Func<char, char, bool> equal = WideEqual(caseInsensitive);
         for (ulong i = start; i < working->_Mysize; i++)
@@ -142,7 +142,7 @@ internal partial class Module1
         return ulong.MaxValue;
     }
 
-    internal static unsafe bool IsNumeric(std.co* working, bool emptyOK, bool signOK, bool whitespaceOK, bool decimalOK, bool allowMultipleDecimals)
+    internal static unsafe bool IsNumeric(std.wstring* working, bool emptyOK, bool signOK, bool whitespaceOK, bool decimalOK, bool allowMultipleDecimals)
     {
         string text = ReadString(working);
         if (whitespaceOK)
@@ -162,7 +162,7 @@ internal partial class Module1
         return digits > 0;
     }
 
-    internal static unsafe bool IsHex(std.cm* working, bool whitespaceOK)
+    internal static unsafe bool IsHex(std.@string* working, bool whitespaceOK)
     {
         string text = ReadString(working);
         if (whitespaceOK)
@@ -173,14 +173,14 @@ internal partial class Module1
     /// <summary>
     /// Adds a copy of value at the end of the list, growing its storage as needed.
     /// </summary>
-    private static unsafe void AppendString(std.rj* list, string value)
+    private static unsafe void AppendString(std.vector_wstring* list, string value)
     {
         if (list->_Mylast == list->_Myend)
         {
             long count = list->_Mylast - list->_Myfirst;
             long capacity = count == 0L ? 4L : count * 2L;
-            std.co* grown = (std.co*)@new((ulong)(capacity * sizeof(std.co)));
-            Buffer.MemoryCopy(list->_Myfirst, grown, capacity * sizeof(std.co), count * sizeof(std.co));
+            std.wstring* grown = (std.wstring*)@new((ulong)(capacity * sizeof(std.wstring)));
+            Buffer.MemoryCopy(list->_Myfirst, grown, capacity * sizeof(std.wstring), count * sizeof(std.wstring));
             free(list->_Myfirst);
             list->_Myfirst = grown;
             list->_Mylast = grown + count;
@@ -190,9 +190,9 @@ internal partial class Module1
         WriteString(list->_Mylast++, value);
     }
 
-    private static unsafe void ReplaceStringList(std.rj* list, IEnumerable<string> pieces, StringListTrimLineType trimLineType)
+    private static unsafe void ReplaceStringList(std.vector_wstring* list, IEnumerable<string> pieces, StringListTrimLineType trimLineType)
     {
-        for (std.co* item = list->_Myfirst; item != list->_Mylast; item++)
+        for (std.wstring* item = list->_Myfirst; item != list->_Mylast; item++)
             free(item->_Ptr);
         list->_Mylast = list->_Myfirst;
         foreach (string piece in pieces)
@@ -202,7 +202,7 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe void SplitString(std.rj* outResult, std.co* working, char delimiter, StringListTrimLineType trimLineType, bool checkForQuotedDelimiters)
+    internal static unsafe void SplitString(std.vector_wstring* outResult, std.wstring* working, char delimiter, StringListTrimLineType trimLineType, bool checkForQuotedDelimiters)
     {
         string text = ReadString(working);
         List<string> pieces = new List<string>();
@@ -224,7 +224,7 @@ internal partial class Module1
         ReplaceStringList(outResult, pieces, trimLineType);
     }
 
-    internal static unsafe void SplitStringByString(std.rj* outResult, std.co* working, std.co* delimiter, StringListTrimLineType trimLineType)
+    internal static unsafe void SplitStringByString(std.vector_wstring* outResult, std.wstring* working, std.wstring* delimiter, StringListTrimLineType trimLineType)
     {
         // An empty delimiter leaves the text whole.
         ReplaceStringList(outResult, ReadString(working).Split(ReadString(delimiter)), trimLineType);
@@ -234,10 +234,10 @@ internal partial class Module1
     /// The index of the first element that equals text, or only begins with it when whole is
     /// false; notFound when there is none.
     /// </summary>
-    private static unsafe ulong IndexOfMatch(std.rj* working, string text, bool whole, bool caseSensitive, ulong notFound)
+    private static unsafe ulong IndexOfMatch(std.vector_wstring* working, string text, bool whole, bool caseSensitive, ulong notFound)
     {
         Func<char, char, bool> equal = WideEqual(!caseSensitive);
-        for (std.co* item = working->_Myfirst; item != working->_Mylast; item++)
+        for (std.wstring* item = working->_Myfirst; item != working->_Mylast; item++)
         {
             string element = ReadString(item);
             if ((!whole || element.Length == text.Length) && MatchAt(element, 0, text, equal))
@@ -246,33 +246,33 @@ internal partial class Module1
         return notFound;
     }
 
-    internal static unsafe void IterOfString(std.rw* result, std.rj* working, std.co* find, bool caseSensitive)
+    internal static unsafe void IterOfString(std.vector_wstring_iterator* result, std.vector_wstring* working, std.wstring* find, bool caseSensitive)
     {
         result->_Ptr = working->_Myfirst + IndexOfString(working, find, caseSensitive, (ulong)(working->_Mylast - working->_Myfirst));
     }
 
-    internal static unsafe void IterOfString(std.qr* result, std.rj* working, std.co* find, bool caseSensitive)
+    internal static unsafe void IterOfString(std.vector_wstring_const_iterator* result, std.vector_wstring* working, std.wstring* find, bool caseSensitive)
     {
         result->_Ptr = working->_Myfirst + IndexOfString(working, find, caseSensitive, (ulong)(working->_Mylast - working->_Myfirst));
     }
 
-    internal static unsafe ulong IndexOfString(std.rj* working, std.co* find, bool caseSensitive, ulong notFound)
+    internal static unsafe ulong IndexOfString(std.vector_wstring* working, std.wstring* find, bool caseSensitive, ulong notFound)
     {
         return IndexOfMatch(working, ReadString(find), true, caseSensitive, notFound);
     }
 
-    internal static unsafe ulong IndexOfName(std.rj* working, std.co* name, char delimiter, bool caseSensitive, ulong notFound)
+    internal static unsafe ulong IndexOfName(std.vector_wstring* working, std.wstring* name, char delimiter, bool caseSensitive, ulong notFound)
     {
         return IndexOfMatch(working, ReadString(name) + delimiter, false, caseSensitive, notFound);
     }
 
-    internal static unsafe void AppendLines(std.rj* ioResult, std.co* lines, bool appendFirstLineToLast)
+    internal static unsafe void AppendLines(std.vector_wstring* ioResult, std.wstring* lines, bool appendFirstLineToLast)
     {
         string[] pieces = ReadString(lines).Replace("\r\n", "\n").Split('\n');
         int first = 0;
         if (appendFirstLineToLast && ioResult->_Mylast != ioResult->_Myfirst)
         {
-            std.co* last = ioResult->_Mylast - 1;
+            std.wstring* last = ioResult->_Mylast - 1;
             WriteString(last, ReadString(last) + pieces[0]);
             first = 1;
         }

@@ -142,7 +142,7 @@ internal partial class Module1
         return handle;
     }
 
-    internal static unsafe void InvokeRangeAlgorithm(std.ft* target, std.cm* _First, std.cm* _Last)
+    internal static unsafe void InvokeRangeAlgorithm(std.vector_string* target, std.@string* _First, std.@string* _Last)
     {
         // The tag holds no data and only picks the ConstructFromRange overload.
         ConstructFromRange(target, _First, _Last, default(std.forward_iterator_tag));
@@ -159,12 +159,12 @@ internal partial class Module1
         return unchecked((int)0x80004005);
     }
 
-    internal static unsafe void ResetContainer(std.vf* container)
+    internal static unsafe void ResetContainer(std.vector_DWCameraInfo* container)
     {
         ReleaseVector(container);
     }
 
-    internal static unsafe DWCameraInfo* AllocateCameraInfoArray(std.aap* allocator, ulong count)
+    internal static unsafe DWCameraInfo* AllocateCameraInfoArray(std.allocator_DWCameraInfo* allocator, ulong count)
     {
         // count above ulong.MaxValue / 48 (384307168202282325) would wrap the product. The size is
         // then forced to ulong.MaxValue so the request fails instead of returning a short block.
@@ -178,39 +178,39 @@ internal partial class Module1
         return (DWCameraInfo*)AllocateLargeBlock(size);
     }
 
-    internal static unsafe void stringlistSplitString(std.rj* outResult, std.co* working, char delimiter, StringListTrimLineType trimLineType, bool checkForQuotedDelimiters)
+    internal static unsafe void stringlistSplitString(std.vector_wstring* outResult, std.wstring* working, char delimiter, StringListTrimLineType trimLineType, bool checkForQuotedDelimiters)
     {
         SplitString(outResult, working, delimiter, trimLineType, checkForQuotedDelimiters);
     }
 
-    internal static unsafe void stringlistSplitStringByString(std.rj* outResult, std.co* working, std.co* delimiter, StringListTrimLineType trimLineType)
+    internal static unsafe void stringlistSplitStringByString(std.vector_wstring* outResult, std.wstring* working, std.wstring* delimiter, StringListTrimLineType trimLineType)
     {
         SplitStringByString(outResult, working, delimiter, trimLineType);
     }
 
-    internal static unsafe std.rw* stringlistIterOfString(std.rw* result, std.rj* working, std.co* find, bool caseSensitive)
+    internal static unsafe std.vector_wstring_iterator* stringlistIterOfString(std.vector_wstring_iterator* result, std.vector_wstring* working, std.wstring* find, bool caseSensitive)
     {
         IterOfString(result, working, find, caseSensitive);
         return result;
     }
 
-    internal static unsafe std.qr* stringlistIterOfString(std.qr* result, std.rj* working, std.co* find, bool caseSensitive)
+    internal static unsafe std.vector_wstring_const_iterator* stringlistIterOfString(std.vector_wstring_const_iterator* result, std.vector_wstring* working, std.wstring* find, bool caseSensitive)
     {
         IterOfString(result, working, find, caseSensitive);
         return result;
     }
 
-    internal static unsafe ulong stringlistIndexOfString(std.rj* working, std.co* find, bool caseSensitive)
+    internal static unsafe ulong stringlistIndexOfString(std.vector_wstring* working, std.wstring* find, bool caseSensitive)
     {
         return IndexOfString(working, find, caseSensitive, ulong.MaxValue);
     }
 
-    internal static unsafe ulong stringlistIndexOfName(std.rj* working, std.co* name, char delimiter, bool caseSensitive)
+    internal static unsafe ulong stringlistIndexOfName(std.vector_wstring* working, std.wstring* name, char delimiter, bool caseSensitive)
     {
         return IndexOfName(working, name, delimiter, caseSensitive, ulong.MaxValue);
     }
 
-    internal static unsafe void stringlistAppendLines(std.rj* ioResult, std.co* lines, bool appendFirstLineToLast)
+    internal static unsafe void stringlistAppendLines(std.vector_wstring* ioResult, std.wstring* lines, bool appendFirstLineToLast)
     {
         AppendLines(ioResult, lines, appendFirstLineToLast);
     }
@@ -231,54 +231,54 @@ internal partial class Module1
         return upperA == upperB;
     }
 
-    internal static unsafe void stringReplaceAllInPlace(std.cm* ioWorking, sbyte find, sbyte replacement, bool caseInsensitive)
+    internal static unsafe void stringReplaceAllInPlace(std.@string* ioWorking, sbyte find, sbyte replacement, bool caseInsensitive)
     {
         ReplaceAllInPlace(ioWorking, find, replacement, caseInsensitive);
     }
 
-    internal static unsafe void stringReplaceAllInPlace(std.co* ioWorking, char find, char replacement, bool caseInsensitive)
+    internal static unsafe void stringReplaceAllInPlace(std.wstring* ioWorking, char find, char replacement, bool caseInsensitive)
     {
         ReplaceAllInPlace(ioWorking, find, replacement, caseInsensitive);
     }
 
-    internal static unsafe void stringReplaceAllInPlace(std.cm* ioWorking, std.cm* find, std.cm* replacement, bool caseInsensitive)
+    internal static unsafe void stringReplaceAllInPlace(std.@string* ioWorking, std.@string* find, std.@string* replacement, bool caseInsensitive)
     {
         ReplaceAllInPlace(ioWorking, find, replacement, caseInsensitive);
     }
 
-    internal static unsafe void stringReplaceAllInPlace(std.co* ioWorking, std.co* find, std.co* replacement, bool caseInsensitive)
+    internal static unsafe void stringReplaceAllInPlace(std.wstring* ioWorking, std.wstring* find, std.wstring* replacement, bool caseInsensitive)
     {
         ReplaceAllInPlace(ioWorking, find, replacement, caseInsensitive);
     }
 
-    internal static unsafe bool stringStartsWith(std.cm* working, std.cm* search, bool caseInsensitive)
+    internal static unsafe bool stringStartsWith(std.@string* working, std.@string* search, bool caseInsensitive)
     {
         return StartsWith(working, search, caseInsensitive);
     }
 
-    internal static unsafe bool stringStartsWith(std.co* working, std.co* search, bool caseInsensitive)
+    internal static unsafe bool stringStartsWith(std.wstring* working, std.wstring* search, bool caseInsensitive)
     {
         return StartsWith(working, search, caseInsensitive);
     }
 
-    internal static unsafe bool stringEndsWith(std.co* working, std.co* search, bool caseInsensitive)
+    internal static unsafe bool stringEndsWith(std.wstring* working, std.wstring* search, bool caseInsensitive)
     {
         return EndsWith(working, search, caseInsensitive);
     }
 
-    internal static unsafe ulong stringFindNth(std.co* working, char find, bool caseInsensitive, ulong start, short occurrence)
+    internal static unsafe ulong stringFindNth(std.wstring* working, char find, bool caseInsensitive, ulong start, short occurrence)
     {
         return FindNth(working, find, caseInsensitive, start, occurrence);
     }
 
-    internal static unsafe bool stringIsNumeric(std.co* working, bool decimalOK, bool whitespaceOK, bool allowMultipleDecimals)
+    internal static unsafe bool stringIsNumeric(std.wstring* working, bool decimalOK, bool whitespaceOK, bool allowMultipleDecimals)
     {
         // IsNumeric takes whitespaceOK before decimalOK, the reverse of this method's parameters.
         // The first two arguments are fixed.
         return IsNumeric(working, false, true, whitespaceOK, decimalOK, allowMultipleDecimals);
     }
 
-    internal static unsafe bool stringIsHex(std.cm* working, bool whitespaceOK)
+    internal static unsafe bool stringIsHex(std.@string* working, bool whitespaceOK)
     {
         return IsHex(working, whitespaceOK);
     }
@@ -291,18 +291,18 @@ internal partial class Module1
         ReloadRandom(random);
     }
 
-    internal static unsafe std.aay* InitPluginVectorView(std.aay* view, PluginVariables** _Parg, std._Container_base0* _Pvector)
+    internal static unsafe std.vector_PluginVariables_const_iterator* InitPluginVectorView(std.vector_PluginVariables_const_iterator* view, PluginVariables** _Parg, std._Container_base0* _Pvector)
     {
         *(long*)view = (long)_Parg;
         return view;
     }
 
-    internal static unsafe void CopyPluginVariables(std.wk* allocator, PluginVariables** _First, PluginVariables** _Last, PluginVariables** _Dest)
+    internal static unsafe void CopyPluginVariables(std.vector_PluginVariables* vector, PluginVariables** _First, PluginVariables** _Last, PluginVariables** _Dest)
     {
-        CopyRange(_First, _Last, _Dest, (std.wl*)allocator);
+        CopyRange(_First, _Last, _Dest, (std.allocator_PluginVariables*)vector);
     }
 
-    internal static unsafe PluginVariables** AllocatePluginVariables(std.wl* allocator, ulong count)
+    internal static unsafe PluginVariables** AllocatePluginVariables(std.allocator_PluginVariables* allocator, ulong count)
     {
         // Same guard with 8-byte elements. The limit is ulong.MaxValue / 8.
         ulong size = count * 8ul;
@@ -360,24 +360,24 @@ internal partial class Module1
     /// <summary>
     /// Copies only the first 8 bytes of source.
     /// </summary>
-    internal static unsafe std.vo* CopyHandle(std.vm* source, std.vo* destination)
+    internal static unsafe std.vector_BarcodeProfile_iterator* CopyHandle(std.vector_BarcodeProfile* source, std.vector_BarcodeProfile_iterator* destination)
     {
         *(long*)destination = *(long*)source;
         return destination;
     }
 
-    internal static unsafe void ResetHandleSequence(std.vm* sequence)
+    internal static unsafe void ResetHandleSequence(std.vector_BarcodeProfile* sequence)
     {
         ReleaseVector(sequence);
     }
 
-    internal static unsafe std.vn* InitBarcodeProfileView(std.vn* view, BarcodeProfile* _Parg, std._Container_base0* _Pvector)
+    internal static unsafe std.vector_BarcodeProfile_const_iterator* InitBarcodeProfileView(std.vector_BarcodeProfile_const_iterator* view, BarcodeProfile* _Parg, std._Container_base0* _Pvector)
     {
         *(long*)view = (long)_Parg;
         return view;
     }
 
-    internal static unsafe BarcodeProfile* AllocateBarcodeProfiles(std.abd* allocator, ulong count)
+    internal static unsafe BarcodeProfile* AllocateBarcodeProfiles(std.allocator_BarcodeProfile* allocator, ulong count)
     {
         // Same guard with 304-byte elements. The limit is ulong.MaxValue / 304.
         ulong size = count * 304ul;

@@ -5,42 +5,42 @@ namespace std
     internal struct _Container_base0 { }
 
     // Narrow string: sbyte characters.
-    internal unsafe struct cm
+    internal unsafe struct @string
     {
         internal sbyte* _Ptr;
         internal ulong _Mysize;
     }
 
     // Wide string: char characters.
-    internal unsafe struct co
+    internal unsafe struct wstring
     {
         internal char* _Ptr;
         internal ulong _Mysize;
     }
 
     // Vectors: the first element pointer comes first, as CopyHandle's 8-byte copy assumes.
-    internal unsafe struct ft
+    internal unsafe struct vector_string
     {
-        internal cm* _Myfirst;
-        internal cm* _Mylast;
-        internal cm* _Myend;
+        internal @string* _Myfirst;
+        internal @string* _Mylast;
+        internal @string* _Myend;
     }
 
-    internal unsafe struct rj
+    internal unsafe struct vector_wstring
     {
-        internal co* _Myfirst;
-        internal co* _Mylast;
-        internal co* _Myend;
+        internal wstring* _Myfirst;
+        internal wstring* _Mylast;
+        internal wstring* _Myend;
     }
 
-    internal unsafe struct vf
+    internal unsafe struct vector_DWCameraInfo
     {
         internal DWCameraInfo* _Myfirst;
         internal DWCameraInfo* _Mylast;
         internal DWCameraInfo* _Myend;
     }
 
-    internal unsafe struct vm
+    internal unsafe struct vector_BarcodeProfile
     {
         internal BarcodeProfile* _Myfirst;
         internal BarcodeProfile* _Mylast;
@@ -48,37 +48,38 @@ namespace std
     }
 
     // Iterators: one element pointer each.
-    internal unsafe struct rw
+    internal unsafe struct vector_wstring_iterator
     {
-        internal co* _Ptr;
+        internal wstring* _Ptr;
     }
 
-    internal unsafe struct qr
+    internal unsafe struct vector_wstring_const_iterator
     {
-        internal co* _Ptr;
+        internal wstring* _Ptr;
     }
 
-    internal unsafe struct aay
+    internal unsafe struct vector_PluginVariables_const_iterator
     {
         internal PluginVariables** _Ptr;
     }
 
-    internal unsafe struct vn
+    internal unsafe struct vector_BarcodeProfile_const_iterator
     {
         internal BarcodeProfile* _Ptr;
     }
 
-    internal unsafe struct vo
+    internal unsafe struct vector_BarcodeProfile_iterator
     {
         internal BarcodeProfile* _Ptr;
     }
+
+    // Only handed on: its allocator lies at its start, so CopyPluginVariables passes it as one.
+    internal struct vector_PluginVariables { }
 
     // Allocators hold no state.
-    internal struct aap { }
+    internal struct allocator_DWCameraInfo { }
 
-    internal struct wk { }
+    internal struct allocator_PluginVariables { }
 
-    internal struct wl { }
-
-    internal struct abd { }
+    internal struct allocator_BarcodeProfile { }
 }

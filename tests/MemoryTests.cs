@@ -23,21 +23,21 @@ public unsafe class MemoryTests
     public void AllocationPicksItsPathBySize()
     {
         Assert.True(Module1.AllocateCameraInfoArray(null, 0ul) == null);
-        std.vf cameras = default;
+        std.vector_DWCameraInfo cameras = default;
         cameras._Myfirst = Module1.AllocateCameraInfoArray(null, 10ul);
         cameras._Mylast = cameras._Myfirst + 1;
         cameras._Myend = cameras._Myfirst + 10;
         Module1.ResetContainer(&cameras);
         Assert.True(cameras._Myfirst == null && cameras._Mylast == null && cameras._Myend == null);
 
-        std.vm profiles = default;
+        std.vector_BarcodeProfile profiles = default;
         profiles._Myfirst = Module1.AllocateBarcodeProfiles(null, 100ul);
         profiles._Mylast = profiles._Myfirst;
         profiles._Myend = profiles._Myfirst + 100;
         Assert.Equal(0ul, (ulong)profiles._Myfirst % 32ul);
-        std.vo copy;
+        std.vector_BarcodeProfile_iterator copy;
         Module1.CopyHandle(&profiles, &copy);
-        std.vn view;
+        std.vector_BarcodeProfile_const_iterator view;
         Module1.InitBarcodeProfileView(&view, profiles._Myfirst + 2, null);
         Assert.True(copy._Ptr == profiles._Myfirst && view._Ptr == profiles._Myfirst + 2);
         Module1.ResetHandleSequence(&profiles);
@@ -56,7 +56,7 @@ public unsafe class MemoryTests
         Module1.CopyPluginVariables(null, source, source + 3, target);
         Assert.True(target[0] == source[0] && target[2] == source[2]);
         Assert.True(Module1.CopyRange(source, source + 3, target, null) == target + 3);
-        std.aay view;
+        std.vector_PluginVariables_const_iterator view;
         Module1.InitPluginVectorView(&view, target + 1, null);
         Assert.True(view._Ptr == target + 1);
     }
@@ -64,17 +64,17 @@ public unsafe class MemoryTests
     [Fact]
     public void RangeCopyKeepsItsOwnCharacters()
     {
-        std.cm* source = stackalloc std.cm[2];
+        std.@string* source = stackalloc std.@string[2];
         source[0] = default;
         source[1] = default;
         Module1.WriteString(source, "ab");
         Module1.WriteString(source + 1, "");
-        std.ft target = default;
+        std.vector_string target = default;
         Module1.InvokeRangeAlgorithm(&target, source, source + 2);
         Module1.WriteString(source, "zz");
         Assert.Equal(2L, target._Mylast - target._Myfirst);
         Assert.Equal("ab", Module1.ReadString(target._Myfirst));
-        std.ft empty = default;
+        std.vector_string empty = default;
         Module1.InvokeRangeAlgorithm(&empty, source, source);
         Assert.True(empty._Myfirst == null);
     }

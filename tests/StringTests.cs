@@ -4,21 +4,21 @@ using Xunit;
 
 public unsafe class StringTests
 {
-    private static std.co* Wide(string text)
+    private static std.wstring* Wide(string text)
     {
-        std.co* result = (std.co*)NativeMemory.AllocZeroed((nuint)sizeof(std.co));
+        std.wstring* result = (std.wstring*)NativeMemory.AllocZeroed((nuint)sizeof(std.wstring));
         Module1.WriteString(result, text);
         return result;
     }
 
-    private static std.cm* Narrow(string text)
+    private static std.@string* Narrow(string text)
     {
-        std.cm* result = (std.cm*)NativeMemory.AllocZeroed((nuint)sizeof(std.cm));
+        std.@string* result = (std.@string*)NativeMemory.AllocZeroed((nuint)sizeof(std.@string));
         Module1.WriteString(result, text);
         return result;
     }
 
-    private static string[] Pieces(std.rj* list)
+    private static string[] Pieces(std.vector_wstring* list)
     {
         return Enumerable.Range(0, (int)(list->_Mylast - list->_Myfirst)).Select(i => Module1.ReadString(list->_Myfirst + i)).ToArray();
     }
@@ -26,7 +26,7 @@ public unsafe class StringTests
     [Fact]
     public void SplitKeepsEveryPieceAndTrimsAsAsked()
     {
-        std.rj list = default;
+        std.vector_wstring list = default;
         Module1.stringlistSplitString(&list, Wide(" a ,,b "), ',', StringListTrimLineType.None, false);
         Assert.Equal(new[] { " a ", "", "b " }, Pieces(&list));
         Module1.stringlistSplitString(&list, Wide(" a , b "), ',', StringListTrimLineType.Start, false);
@@ -46,12 +46,12 @@ public unsafe class StringTests
     [Fact]
     public void FindsElementsByValueAndByName()
     {
-        std.rj list = default;
+        std.vector_wstring list = default;
         Module1.stringlistSplitString(&list, Wide("Width=10,height=5,x"), ',', StringListTrimLineType.None, false);
-        std.rw iterator;
+        std.vector_wstring_iterator iterator;
         Module1.stringlistIterOfString(&iterator, &list, Wide("X"), false);
         Assert.True(iterator._Ptr == list._Myfirst + 2);
-        std.qr constIterator;
+        std.vector_wstring_const_iterator constIterator;
         Module1.stringlistIterOfString(&constIterator, &list, Wide("X"), true);
         Assert.True(constIterator._Ptr == list._Mylast);
         Assert.Equal(2ul, Module1.stringlistIndexOfString(&list, Wide("x"), true));
@@ -64,7 +64,7 @@ public unsafe class StringTests
     [Fact]
     public void LinesArrivingInTwoChunksComeOutWhole()
     {
-        std.rj list = default;
+        std.vector_wstring list = default;
         Module1.stringlistAppendLines(&list, Wide("one\r\ntw"), true);
         Module1.stringlistAppendLines(&list, Wide("o\nthree\n"), true);
         Assert.Equal(new[] { "one", "two", "three", "" }, Pieces(&list));
@@ -75,7 +75,7 @@ public unsafe class StringTests
     [Fact]
     public void ReplacesEveryMatch()
     {
-        std.cm* narrow = Narrow("aXaxé");
+        std.@string* narrow = Narrow("aXaxé");
         Module1.stringReplaceAllInPlace(narrow, (sbyte)'x', (sbyte)'-', true);
         Assert.Equal("a-a-é", Module1.ReadString(narrow));
         Module1.stringReplaceAllInPlace(narrow, Narrow("A-"), Narrow("a-a-"), true);
@@ -84,7 +84,7 @@ public unsafe class StringTests
         Module1.stringReplaceAllInPlace(narrow, Narrow(""), Narrow("e"), true);
         Assert.Equal("a-a-a-a-é", Module1.ReadString(narrow));
 
-        std.co* wide = Wide("abAB");
+        std.wstring* wide = Wide("abAB");
         Module1.stringReplaceAllInPlace(wide, 'a', 'c', false);
         Module1.stringReplaceAllInPlace(wide, Wide("cb"), Wide(""), false);
         Assert.Equal("AB", Module1.ReadString(wide));
