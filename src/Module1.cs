@@ -678,7 +678,7 @@ internal partial class Module1
         _y = Math.Abs(_y);
         // After this swap x holds the smaller magnitude and _y the larger. The larger one sets the
         // normalising shift.
-        int swapMask = (_x ^ _y) & -((uint)_x > (uint)_y ? 1 : 0);
+        int swapMask = (_x ^ _y) & -(_x > _y ? 1 : 0);
         uint x = (uint)(swapMask ^ _x);
         _y ^= swapMask;
         int shift = 31 - qr_ilog((uint)_y);
